@@ -62,6 +62,9 @@ namespace Subassembly.Tests
 
             File.SetLastWriteTime(template, proxyTime.AddMinutes(1));
             Assert.Equal("Draw" + Line + "2.0", RunHost(dir, "Draw").Trim());
+
+            File.Delete(template);
+            Assert.Equal("Draw" + Line + "2.0", RunHost(dir, "Draw").Trim());
         }
 
         [Fact]

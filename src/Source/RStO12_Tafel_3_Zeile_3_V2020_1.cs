@@ -34,10 +34,6 @@ namespace Subassembly
                 if (outputDllTime < templateTime)
                     csharpCodesChanged = true;
             }
-            else
-            {
-                return;
-            }
 
             if (csharpCodesChanged)
             {
