@@ -43,10 +43,7 @@ namespace Subassembly
                 sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "b40a302a3c074d888c3a101f01091665");
                 sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.0.1361.0");
 
-                string winform_dll = "System.Windows.Forms.dll";
-                string csharp_dll = "Microsoft.CSharp.dll";
-                string system_dll = "System.dll";
-                string[] assemblies = { winform_dll, csharp_dll, system_dll };
+                string[] assemblies = { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
 
                 if (File.Exists(path))
                 {
